@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// There is one pool per element type T, shared by all callers. Don't use a list after Release,
+/// because the pool hands it out again.
+/// </summary>
+internal static class ListPool<T>
+{
+	// Object pool to avoid allocations.
+	private static readonly ObjectPool<List<T>> s_ListPool = new ObjectPool<List<T>>(null, l => l.Clear());
+
+	public static List<T> Get()
+	{
+		return s_ListPool.Get();
+	}
+
+	public static void Release(List<T> toRelease)
+	{
+		s_ListPool.Release(toRelease);
+	}
+}
