@@ -6,5 +6,6 @@ public class ApplyForce : EventReceiver
 	public float multiplier = 1;
 	
 	public override void Trigger() {
+		GetComponent<Rigidbody>().AddForce(force * multiplier);
 	}
 }
