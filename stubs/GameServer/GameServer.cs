@@ -36,17 +36,7 @@ static class GameServer
 		NetworkTransport.SetBroadcastCredentials(_host, credentials[0], credentials[1], credentials[2], out error);
 		Console.WriteLine("game on port " + port + "; commands: " + Usage);
 
-		ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
-		new Thread(() =>
-		{
-			string typed;
-			while ((typed = Console.ReadLine()) != null)
-			{
-				lines.Enqueue(typed);
-			}
-			lines.Enqueue("quit");
-		}) { IsBackground = true }.Start();
-
+		ConcurrentQueue<string> lines = FrameLoop.TypedLines();
 		while (true)
 		{
 			Receive();
