@@ -30,14 +30,14 @@ using UnityEngine.Networking;
         
         /// <summary>
         /// Returns as soon as the request is queued. The state stays Pending until
-        /// ConnectionEstablished is called.
+        /// ConnectionEstablished is called, or is Disconnected if the transport refuses the request.
         /// </summary>
         public int Connect()
         {
             byte error;
             _connectionId = NetworkTransport.Connect(_hostID, _ipAddr, _Port, 0, out error);
             
-            _state = State.Pending;
+            _state = error == (byte)NetworkError.Ok ? State.Pending : State.Disconnected;
             
             return _connectionId;
         }

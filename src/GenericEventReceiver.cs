@@ -8,9 +8,9 @@ public class GenericEventReceiver : EventReceiver {
 
 	public string _EventName;
 	
-	void Awake()
+	public override void Awake()
 	{
-		
+		base.Awake();
 	}
 
 	public override void Trigger ()

@@ -31,6 +31,15 @@ public class PartsTests : World
 		return obj.GetComponent<Rigidbody>().velocity.x;
 	}
 
+	class Handler : GenericEventHandler
+	{
+		public List<int> triggered = new List<int>();
+
+		public override System.Type GetEnumType() { return typeof(ClientEvents.EventType); }
+
+		public override void TriggerGenericEvent(int zEventIndex) { triggered.Add(zEventIndex); }
+	}
+
 	[Fact]
 	public void EventTriggersFireTheFirstMatchUnlessDisabledAndObjectsWithoutThemRunTheirReceivers()
 	{
@@ -58,10 +67,15 @@ public class PartsTests : World
 		GameObject plain = new GameObject("Plain");
 		Button button = plain.AddComponent<Button>();
 		Force(plain);
+		GenericEventReceiver generic = plain.AddComponent<GenericEventReceiver>();
+		Handler handler = plain.AddComponent<Handler>();
+		generic._EventTarget = handler;
+		generic._EventIndex = 3;
 		EventTrigger.TriggerEventsOn(plain);
 		Assert.Equal(2, Speed(plain));
 		button.onClick.Invoke();
 		Assert.Equal(4, Speed(plain));
+		Assert.Equal(new List<int> { 3, 3 }, handler.triggered);
 	}
 
 	[Fact]
