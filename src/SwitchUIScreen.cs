@@ -9,7 +9,7 @@ public class SwitchUIScreen : EventReceiver
   {
 	    // Drops entries from the stack before transitioning, so the target screen is pushed onto
 	    // the trimmed stack.
-	    SceneSingleton<UIScreenController>.Instance.RemoveScreenFromStack(_RemoveFromStack);
-	    SceneSingleton<UIScreenController>.Instance.DoTransition(_targetScreenKey);		
+	    UIScreenController.Instance.RemoveScreenFromStack(_RemoveFromStack);
+	    UIScreenController.Instance.DoTransition(_targetScreenKey);		
 	}
 }

@@ -61,7 +61,7 @@ public class TL_VirtualCameraKeyframeTarget : TL_CameraKeyframeTarget
 	{
 		// Stores only the registry key, never the object, so the target can be found again in
 		// another scene.
-		_targetObjectKey = SceneSingleton<TL_VirtualTargetList>.Instance.GetKey(obj);
+		_targetObjectKey = TL_VirtualTargetList.Instance.GetKey(obj);
 	}
 
 	GameObject _resolvedTarget;
@@ -85,7 +85,7 @@ public class TL_VirtualCameraKeyframeTarget : TL_CameraKeyframeTarget
 			{
 				// Clearing the cached object makes the next read resolve through the new key; a
 				// null assignment is ignored and keeps the old key.
-				_targetObjectKey = SceneSingleton<TL_VirtualTargetList>.Instance.GetKey(value);
+				_targetObjectKey = TL_VirtualTargetList.Instance.GetKey(value);
 				_resolvedTarget = null;
 			}
 		}
@@ -93,7 +93,7 @@ public class TL_VirtualCameraKeyframeTarget : TL_CameraKeyframeTarget
 
 	void ResolveTarget()
 	{
-		_resolvedTarget = SceneSingleton<TL_VirtualTargetList>.Instance.GetObject(_targetObjectKey);
+		_resolvedTarget = TL_VirtualTargetList.Instance.GetObject(_targetObjectKey);
 		// The camera is cached only when the key resolves; otherwise the previous _Camera stays.
 		if (_resolvedTarget)
 			_Camera = _resolvedTarget.GetComponent<Camera>();

@@ -54,7 +54,7 @@ public class TL_VirtualMaterialKeyframeTarget : TL_MaterialKeyframeTarget
     {
         // The key, not the object, is what gets serialized, so prefab-built timelines can rebind
         // by name.
-        _targetObjectKey = SceneSingleton<TL_VirtualTargetList>.Instance.GetKey(obj);
+        _targetObjectKey = TL_VirtualTargetList.Instance.GetKey(obj);
     }
 
     GameObject _resolvedTarget;
@@ -78,7 +78,7 @@ public class TL_VirtualMaterialKeyframeTarget : TL_MaterialKeyframeTarget
             {
                 // A new key invalidates the cached object; the next get resolves it and refreshes
                 // the renderer.
-                _targetObjectKey = SceneSingleton<TL_VirtualTargetList>.Instance.GetKey(value);
+                _targetObjectKey = TL_VirtualTargetList.Instance.GetKey(value);
                 _resolvedTarget = null;
             }
         }
@@ -86,7 +86,7 @@ public class TL_VirtualMaterialKeyframeTarget : TL_MaterialKeyframeTarget
     
     void ResolveTarget()
     {
-        _resolvedTarget = SceneSingleton<TL_VirtualTargetList>.Instance.GetObject(_targetObjectKey);
+        _resolvedTarget = TL_VirtualTargetList.Instance.GetObject(_targetObjectKey);
         // The renderer is fetched only after a successful lookup, so an unknown key leaves the
         // renderer untouched.
         if(_resolvedTarget)

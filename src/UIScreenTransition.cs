@@ -47,12 +47,12 @@ public class UIScreenTransition : MonoBehaviour
 	{
 		if (_Type == Type.ON)
 		{
-			UIScreenTransition otherTransition = SceneSingleton<UIScreenController>.Instance.ActiveTransition(Type.OFF);
+			UIScreenTransition otherTransition = UIScreenController.Instance.ActiveTransition(Type.OFF);
 			// The OR binds last, so this ON transition's own _QueueOnOff alone is enough to wait
 			// for OFF.
 			if (otherTransition != null && otherTransition._QueueOnOff || _QueueOnOff)
 			{
-				return SceneSingleton<UIScreenController>.Instance.TransitionActive(Type.OFF);
+				return UIScreenController.Instance.TransitionActive(Type.OFF);
 			}
 		}
 
@@ -63,7 +63,7 @@ public class UIScreenTransition : MonoBehaviour
 	{
 		// Registered before waiting, so other transitions see this one as active while it is still
 		// queued.
-		SceneSingleton<UIScreenController>.Instance.TransitionActivated(this);
+		UIScreenController.Instance.TransitionActivated(this);
 
 		// Holds until the callback allows play and any queued OFF transition has finished; a null
 		// callback never blocks.
@@ -84,6 +84,6 @@ public class UIScreenTransition : MonoBehaviour
 			_screen.SetTouchesEnabled(true);
 		}
 
-		SceneSingleton<UIScreenController>.Instance.TransitionDeactivated(this);
+		UIScreenController.Instance.TransitionDeactivated(this);
 	}
 }
