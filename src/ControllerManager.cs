@@ -33,9 +33,8 @@ public class ControllerManager : SceneSingleton<ControllerManager> {
 
 	protected override void Awake()
 	{
-		string str=string.Empty;
 		// Restores the name saved when the player last started a connection.
-		_NameInput.text = PlayerPrefs.GetString("Name",str);
+		_NameInput.text = PlayerPrefs.GetString("Name",string.Empty);
 
 		Application.targetFrameRate = 60;
 
